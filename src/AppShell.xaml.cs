@@ -1,0 +1,13 @@
+using Microsoft.Maui.Controls;
+
+namespace ZenvoLix
+{
+    public partial class AppShell : Shell
+    {
+        public AppShell()
+        {
+            // Loads AppShell.xaml, which registers MainPage under route "MainPage".
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZenvoLix.Models
+{
+    /// <summary>
+    /// The attendance state of an employee.
+    /// </summary>
+    public enum AttendanceStatus
+    {
+        NoStatus,
+        Present,
+        Absent,
+        Out
+    }
+}
