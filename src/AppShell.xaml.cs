@@ -6,7 +6,7 @@ namespace ZenvoLix
     {
         public AppShell()
         {
-            // Loads AppShell.xaml, which registers MainPage under route "MainPage".
+            // Loads AppShell.xaml, which registers Home under route "MainPage".
             InitializeComponent();
         }
     }

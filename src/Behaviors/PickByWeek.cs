@@ -44,6 +44,13 @@ namespace ZenvoLix.Behaviors
                 calendar.SelectedDateRange = new CalendarDateRange(DateFrom, DateTo);
         }
 
+        protected override void OnAttachedTo(SfCalendar bindable)
+        {
+            base.OnAttachedTo(bindable);
+            calendar = bindable;
+            calendar.SelectionChanged += Calendar_SelectionChanged;
+        }
+
         protected override void OnDetachingFrom(SfCalendar bindable)
         {
             base.OnDetachingFrom(bindable);

@@ -2,7 +2,6 @@ using Amazon.Rekognition.Model;
 using Camera.MAUI;
 using ZenvoLix.Helpers;
 using ZenvoLix.Models;
-using ZenvoLix.Tools;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;

@@ -14,7 +14,7 @@ namespace ZenvoLix.Helpers
     /// </summary>
     public class EmployeeHelper
     {
-        AWSHelper AWSHelper { get; set; }
+        AWSHelper AWSHelper { get; set; } = new AWSHelper();
 
         public async Task<List<Employee>> GetEmployees()
         {

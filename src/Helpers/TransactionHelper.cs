@@ -14,7 +14,7 @@ namespace ZenvoLix.Helpers
         // 7.0 Record Punch Transaction Added
 
         // Record Time Transaction - When the transaction is successful, the details of it should be passed back to the calling. This will include the details of the transaction and who it is for. This will help the calling to know who has been clocked in/out and for what transaction type. In some cases this would help on the displayed information the user will be shown.
-        public async Task<Transaction> AddTransaction(int? employeeId, TransactionTypes type, DateTime transactionTime, Location location, int? locationID)
+        public async Task<Transaction> AddTransaction(int? employeeId, TransactionTypes type, DateTime transactionTime, Location location = null, int? locationID = null)
         {
             var addTransactionRequest = new AddTransactionRequest()
             {

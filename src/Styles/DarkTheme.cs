@@ -1,8 +1,4 @@
-using Android.Net.Wifi.Aware;
-using Android.Net.Wifi.Rtt;
-using Syncfusion.Maui.Core;
 using Syncfusion.Maui.DataGrid;
-using Syncfusion.Maui.GridCommon.LookAndFeel;
 
 namespace ZenvoLix.Styles
 {

@@ -119,9 +119,9 @@ public partial class EmployeeEdit : ContentPage
     /// </summary>
     private async void Init()
     {
-        var workcenters = await WorkCenterHelper.GetWorkCenters(0, 1000);
-        var scheduleTemplates = await ScheduleTemplateHelper.GetScheduleTemplates(0, 1000);
-        var departments = await DepartmentHelper.GetDepartments();
+        var workcenters = await EmployeeHelper.GetWorkCenters();
+        var scheduleTemplates = await EmployeeHelper.GetSchedules();
+        var departments = await EmployeeHelper.GetDepartments();
         this.Departments = departments;
         this.ScheduleTemplates = scheduleTemplates;
         this.Workcenters = workcenters;

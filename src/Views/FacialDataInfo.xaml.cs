@@ -6,7 +6,6 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices.Sensors;
 using Newtonsoft.Json;
-using Syncfusion.Maui.Core.Internals;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

@@ -1,5 +1,4 @@
 using Amazon.Rekognition.Model;
-using ZenvoLix.Database;
 using ZenvoLix.Helpers;
 using ZenvoLix.Models;
 using ZenvoLix.Models.Dto;
@@ -134,9 +133,7 @@ public partial class TimeReports : ContentPage
     {
         var calendarDateRange = (CalendarDateRange)e.NewValue;
 
-        // Assigning the field directly skips the CurrentDate notification, so the week label does
-        // not update.
-        currentDate = calendarDateRange.StartDate.Value;
+        CurrentDate = calendarDateRange.StartDate.Value;
         var rep = await transactionHelper.GetEmployeeReportTransactions(Employee.userId, WeekStart, WeekEnd);
         TransactionReports = rep ?? TransactionReports;
 

@@ -1,10 +1,8 @@
-using ZenvoLix.Database;
 using ZenvoLix.Helpers;
 using ZenvoLix.Models;
 using ZenvoLix.Models.Dto;
 using Microsoft.Maui.Controls;
 using Syncfusion.Maui.Calendar;
-using Syncfusion.Maui.Core.Internals;
 using System.Threading.Tasks;
 
 namespace ZenvoLix.Views;
@@ -144,8 +142,7 @@ public partial class TransactionsPage : ContentPage
     {
         var calendarDateRange = (CalendarDateRange)e.NewValue;
         
-        // Setting the field bypasses the weekChosenString notification.
-        currentDate = calendarDateRange.StartDate.Value;
+        CurrentDate = calendarDateRange.StartDate.Value;
         Transactions = (await transactionHelper.GetEmployeeTransactions(App.User.userId, WeekStart, WeekEnd))?.ToList() ?? Transactions;
 
         // The grid view is refreshed explicitly in addition to the Transactions change
