@@ -90,7 +90,7 @@ namespace ZenvoLix.Helpers
             var indexed = await Rekognition.IndexFacesAsync(new IndexFacesRequest
             {
                 CollectionId = AWSConstants.CollectionId,
-                Image = new Image { Bytes = new MemoryStream(bytes) },
+                Image = new Amazon.Rekognition.Model.Image { Bytes = new MemoryStream(bytes) },
                 ExternalImageId = fileName,
                 MaxFaces = 1
             });
@@ -121,7 +121,7 @@ namespace ZenvoLix.Helpers
         /// <summary>
         /// Null when the search fails, e.g. when the image shows no face.
         /// </summary>
-        public async Task<SearchFacesByImageResponse> FindFace(Image image)
+        public async Task<SearchFacesByImageResponse> FindFace(Amazon.Rekognition.Model.Image image)
         {
             try
             {
