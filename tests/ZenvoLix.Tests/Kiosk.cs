@@ -21,7 +21,7 @@ public sealed class Kiosk : IDisposable
     private WebApplication server;
     private Device device;
 
-    static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
