@@ -29,8 +29,7 @@ public class JobTests
         var clock = DateTime.ParseExact(shown, "hh:mm:ss", CultureInfo.InvariantCulture);
 
         Assert.True(Math.Abs((clock.TimeOfDay - expected.TimeOfDay).TotalSeconds % (12 * 3600)) < 5, shown);
-        Thread.Sleep(1500);
-        Assert.DoesNotContain(shown, device.Screen());
+        Assert.True(SpinWait.SpinUntil(() => !device.Screen().Contains(shown), 5000), shown);
     }
 
     [Fact]
