@@ -118,6 +118,7 @@ public class CallTests
             (400, """{"errorMessage":"User name is required."}""", "User name is required."),
             (401, "", "User login has expired or is invalid."),
             (500, "", "An Internal error has occurred"),
+            (403, """{"errorMessage":"Forbidden."}""", "Forbidden."),
         })
         {
             var error = await Send(status, body);
@@ -128,7 +129,7 @@ public class CallTests
 
         await server.StopAsync();
         var down = await Send(200, "{}");
-        Assert.Equal((HttpStatusCode.InternalServerError, false), (down.StatusCode, down.IsError));
+        Assert.Equal((HttpStatusCode.InternalServerError, true), (down.StatusCode, down.IsError));
         Assert.Contains("Connection refused", down.Message);
         Assert.Null(device.Alert);
     }

@@ -21,7 +21,7 @@ public abstract class ApiRequest<T> : IApiRequest<T>
 
             var requestUri = GetUriBuilder().Uri;
             var method = GetHttpMethod();
-            var request = new HttpRequestMessage
+            using var request = new HttpRequestMessage
             {
                 Method = method,
                 RequestUri = requestUri,
@@ -105,6 +105,7 @@ public abstract class ApiRequest<T> : IApiRequest<T>
                             break;
                         default:
                             {
+                                resp.IsError = !response.IsSuccessStatusCode;
                                 if (string.IsNullOrWhiteSpace(responseString))
                                 {
                                     resp.Message = "";
@@ -128,9 +129,6 @@ public abstract class ApiRequest<T> : IApiRequest<T>
                         _ = Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Error", resp.Message, "ok");
                     }
 
-                    // The message is disposed here only when the send succeeds.
-                    request.Dispose();
-
                     return resp;
                 }
             }
@@ -138,11 +136,11 @@ public abstract class ApiRequest<T> : IApiRequest<T>
         catch (Exception ex)
         {
             Console.WriteLine(ex.ToString());
-            // The exception's message and its inner message become the returned Message, with
-            // IsError left false.
+            // The exception's message and its inner message become the returned Message.
             return new StatusResponse<T>
             {
                 StatusCode = HttpStatusCode.InternalServerError,
+                IsError = true,
                 Message = ex.Message + " " + ex.InnerException?.Message,
                 Content = default
             };
