@@ -32,9 +32,8 @@ public class ImageCompressor
         {
             resultStream.SetLength(0);
             using var image = SKImage.FromBitmap(rotatedBitmap);
-            // Re-encodes the rotated picture at the already-lowered quality, so this size is not
-            // the one measured in the loop.
-            using var data = image.Encode(SKEncodedImageFormat.Jpeg, quality);
+            // Re-encodes the rotated picture at the last quality the loop used.
+            using var data = image.Encode(SKEncodedImageFormat.Jpeg, quality + 10);
             resultStream = new MemoryStream(data.ToArray());
         }
         finally
@@ -49,8 +48,8 @@ public class ImageCompressor
 
     public static SKBitmap RotateBitmap(SKBitmap originalBitmap, float degrees)
     {
-        // Takes the source's own width and height, not swapped ones.
-        SKBitmap rotatedBitmap = new SKBitmap(originalBitmap.Width, originalBitmap.Height);
+        // A quarter turn swaps the width and the height.
+        SKBitmap rotatedBitmap = new SKBitmap(originalBitmap.Height, originalBitmap.Width);
 
         using (SKCanvas canvas = new SKCanvas(rotatedBitmap))
         {
@@ -59,7 +58,7 @@ public class ImageCompressor
             canvas.Save();
 
             // Translate to the center
-            canvas.Translate(originalBitmap.Width / 2, originalBitmap.Height / 2);
+            canvas.Translate(rotatedBitmap.Width / 2, rotatedBitmap.Height / 2);
 
             // Rotate
             canvas.RotateDegrees(degrees);

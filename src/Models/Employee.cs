@@ -25,10 +25,10 @@ namespace ZenvoLix.Models
         public bool IsClockedIn { get; set; }
         public List<EmployeePhoto> employeePhotos { get; set; }
         /// <summary>
-        /// The two values are icon-font glyph codes that show whether any photos exist. This throws
-        /// when employeePhotos is null.
+        /// The two values are icon-font glyph codes that show whether any photos exist; a missing
+        /// list counts as none.
         /// </summary>
-        public string photoSetup { get { return employeePhotos.Count > 0 ? "\uf00C" : "\uf00D"; } }
+        public string photoSetup { get { return employeePhotos?.Count > 0 ? "\uf00C" : "\uf00D"; } }
 
         //enumerators
         public AttendanceStatus EmployeeStatusEnumId 

@@ -81,10 +81,11 @@ public class RuleTests
     }
 
     [Fact]
-    public void EmployeeStatusReadsAndWritesTheId()
+    public void EmployeeStatusReadsAndWritesTheIdAndNoPhotoListShowsNoPhotos()
     {
         var employee = new Employee();
         Assert.Equal(AttendanceStatus.NoStatus, employee.EmployeeStatusEnumId);
+        Assert.Equal("\uf00D", employee.photoSetup);
 
         employee.EmployeeStatusEnumId = AttendanceStatus.Absent;
 
@@ -108,13 +109,13 @@ public class RuleTests
         ColorSequencerHelper.ResetIntex();
     }
 
-    static MemoryStream HalfRedHalfBlue(int size, bool noisy = false)
+    static MemoryStream HalfRedHalfBlue(int size, bool noisy = false, int height = 0)
     {
-        using var bitmap = new SKBitmap(size, size);
+        using var bitmap = new SKBitmap(size, height > 0 ? height : size);
         using (var canvas = new SKCanvas(bitmap))
         {
             canvas.Clear(SKColors.Red);
-            canvas.DrawRect(size / 2, 0, size / 2, size, new SKPaint { Color = SKColors.Blue });
+            canvas.DrawRect(size / 2, 0, size / 2, bitmap.Height, new SKPaint { Color = SKColors.Blue });
         }
         var random = new Random(1);
         for (int i = 0; noisy && i < size * size; i++)
@@ -127,15 +128,18 @@ public class RuleTests
     [Fact]
     public async Task CompressorRotatesCounterclockwiseAndStepsQualityDown()
     {
-        var roomy = await ImageCompressor.CompressImage(HalfRedHalfBlue(200), 5242880);
+        var roomy = await ImageCompressor.CompressImage(HalfRedHalfBlue(200, height: 100), 5242880);
         var noisy = await ImageCompressor.CompressImage(HalfRedHalfBlue(200, true), 5242880);
         var tight = await ImageCompressor.CompressImage(HalfRedHalfBlue(200, true), 1);
+        using var turned = ImageCompressor.RotateBitmap(SKBitmap.Decode(HalfRedHalfBlue(200, true)), -90);
 
         Assert.Equal(0, roomy.Position);
+        Assert.Equal(SKImage.FromBitmap(turned).Encode(SKEncodedImageFormat.Jpeg, 100).Size, noisy.Length);
         Assert.True(tight.Length < noisy.Length / 4);
         using var rotated = SKBitmap.Decode(roomy);
-        Assert.True(rotated.GetPixel(100, 20).Blue > 200, "the right half turns to the top");
-        Assert.True(rotated.GetPixel(100, 180).Red > 200, "the left half turns to the bottom");
+        Assert.Equal((100, 200), (rotated.Width, rotated.Height));
+        Assert.True(rotated.GetPixel(50, 20).Blue > 200, "the right half turns to the top");
+        Assert.True(rotated.GetPixel(50, 180).Red > 200, "the left half turns to the bottom");
     }
 
     [Fact]
