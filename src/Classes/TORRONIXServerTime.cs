@@ -33,20 +33,19 @@ public class TORRONIXServerTime
         StartTrueUpTimer(null, TimeSpan.Zero);
     }
 
-    private async void TrueUpToServer()
+    private async Task TrueUpToServer()
     {
-        // The fetch is not awaited by the caller, so ticks can still add elapsed time to the old
-        // server value until this assignment lands.
+        // Ticks go on adding elapsed time to the old server value until this assignment lands.
         _serverTime = await TimeZoneHelper.GetServerTimeString();
     }
 
     /// <summary>
-    /// Restarting both timers sets elapsed back to zero, so each tick measures time since the
-    /// latest true-up.
+    /// Restarting both timers once the server time has landed sets elapsed back to zero, so each
+    /// tick measures time since the latest true-up.
     /// </summary>
-    public void StartTrueUpTimer(object sender, TimeSpan elapsed)
+    public async void StartTrueUpTimer(object sender, TimeSpan elapsed)
     {
-        TrueUpToServer();
+        await TrueUpToServer();
         _trueUpTimer.Stop();
         _trueUpTimer.Reset();
         _trueUpTimer.Start();

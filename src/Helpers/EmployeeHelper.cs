@@ -40,7 +40,7 @@ namespace ZenvoLix.Helpers
             {
                 username = employee.username,
                 name = employee.name,
-                awsUserId = employee.awsUserId.Replace(" ", ""),
+                awsUserId = employee.awsUserId?.Replace(" ", ""),
                 departmentId = employee.departmentId,
                 scheduleTemplateId = employee.scheduleTemplateId,
                 firstName = employee.firstName,
@@ -80,7 +80,7 @@ namespace ZenvoLix.Helpers
                 userId = employee.userId,
                 username = employee.username,
                 name = employee.name,
-                awsUserId = employee.awsUserId.Replace(" ", ""),
+                awsUserId = employee.awsUserId?.Replace(" ", ""),
                 departmentId = employee.departmentId,
                 scheduleTemplateId = employee.scheduleTemplateId,
                 firstName = employee.firstName,

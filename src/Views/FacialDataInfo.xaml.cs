@@ -75,7 +75,7 @@ public partial class FacialDataInfo : ContentPage
 
         var res = await AWSHelper.RecognizeUsersInCollection();
 
-        var _employee = await accountHelper.AWSLogin("SampleUser");
+        var _employee = await accountHelper.AWSLogin(Employee.awsUserId);
 
         var image = new Microsoft.Maui.Controls.Image();
         // First() throws when employeePhotos is empty, and a null list throws as well, so this
