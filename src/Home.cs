@@ -121,9 +121,9 @@ namespace ZenvoLix
             // Example: at 14:30 on the 5th, the range runs from 00:00 on the 5th to 14:30 on the
             // 6th.
             var array = await transactionHelper.GetEmployeeTransactions(CurrentUser.userId, App.TORRONIXServerTime.CurrentDateTime.Date, App.TORRONIXServerTime.CurrentDateTime.AddDays(1));
-            // A null result keeps the previous list, so a failed fetch leaves older rows in place
-            // instead of clearing the grid.
-            Transactions = array == null ? Transactions : array;
+            // A null result gives an empty list, so a failed fetch never leaves an earlier worker's
+            // rows to decide this worker's clock state.
+            Transactions = array ?? new List<Models.Transaction>();
             return Transactions;
         }
 
@@ -267,16 +267,15 @@ namespace ZenvoLix
         }
 
         /// <summary>
-        /// Called from the constructor without awaiting. Both version strings are parsed as
-        /// decimals, so "1.10" compares lower than "1.9", and a string with more than one dot, such
-        /// as "1.2.3", throws.
+        /// Called from the constructor without awaiting. Both version strings are compared part by
+        /// part, so "1.10" is newer than "1.9".
         /// </summary>
         async Task CheckVersion()
         {
             var appSetting = (await ApiClient.Dispatch(new GetAppSettingRequest() { Name = "TAAppVersion" })).Content;
 
-            var localVersion = Convert.ToDecimal(AppInfo.VersionString);
-            var remoteVersion = Convert.ToDecimal(appSetting.Value);
+            var localVersion = System.Version.Parse(AppInfo.VersionString);
+            var remoteVersion = System.Version.Parse(appSetting.Value);
 
             if (localVersion < remoteVersion)
             {

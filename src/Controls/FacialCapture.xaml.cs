@@ -46,8 +46,8 @@ public partial class FacialCapture : ContentView
 
     private void CamerasLoaded(object sender, EventArgs e)
     {
-        // Set the camera to the front
-        CameraView.Camera = CameraView.Cameras[1];
+        // Set the camera to the front, or the only one there is
+        CameraView.Camera = CameraView.Cameras.Count > 1 ? CameraView.Cameras[1] : CameraView.Cameras.FirstOrDefault();
 
         // Restart camera to apply changes
         MainThread.BeginInvokeOnMainThread(async () =>
@@ -159,6 +159,7 @@ public partial class FacialCapture : ContentView
     private async Task EnsureAWSUserExists()
     {
         List<User> users = await awsHelper.ListUsersInCollection();
+        string storedAwsUserId = employee.awsUserId;
         // Rebuilds the id from the username when it is empty or holds characters outside lowercase
         // letters, digits, underscore, dot, hyphen and colon.
         if (string.IsNullOrEmpty(employee.awsUserId) || !Regex.IsMatch(employee.awsUserId, @"^[a-z0-9_.\-:]+$"))
@@ -172,8 +173,10 @@ public partial class FacialCapture : ContentView
         {
             await awsHelper.CreateUser(employee.awsUserId);
         }
-        else
+        else if (employee.awsUserId != storedAwsUserId)
         {
+            // Only an id rebuilt above that clashes with an existing user gets a lettered one; the
+            // employee's own stored user is kept as it is.
             string awsusername = employee.firstName + employee.lastName;
             // The suffix comes from how many users already have exactly the first-plus-last-name
             // id, so the first clash gets "a", the next "b".

@@ -48,8 +48,8 @@ public partial class FacialRecognition : ContentView
         ListFacesCommand = new Command(ListFacesTapped);
         CancelCommand = new Command(CancelTapped);
         InitializeComponent();
-        // Not awaited: Faces stays null until the collection listing returns, and a match found
-        // before then throws in GetEmployeeFromFace.
+        // Not awaited: Faces stays null until the collection listing returns, and a scan before
+        // then finds no one.
         GetFaces();
     }
 
@@ -132,7 +132,7 @@ public partial class FacialRecognition : ContentView
                 // A capture failure switches to the front camera for the next tap, if one exists;
                 // FirstOrDefault leaves Camera null when none does.
                 CameraView.Camera = CameraView.Cameras.FirstOrDefault(c => c.Position == CameraPosition.Front);
-                return;
+                break;
             }
 
 
@@ -155,7 +155,7 @@ public partial class FacialRecognition : ContentView
             attempts++;
         }
         // The alert shows only after all five attempts were used and nobody is logged in. A
-        // capture failure returns earlier, skipping this alert and the IsBusy reset below.
+        // capture failure leaves the loop earlier, skipping this alert.
         if (attempts >= 5 && App.User == null)
         {
             await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Error", "no se puede reconocer al usuario. \n Unable to reconize user.", "De acuerdo");
@@ -187,7 +187,7 @@ public partial class FacialRecognition : ContentView
             // that carry a non-empty UserId. IntersectBy keeps the order of Faces, not the
             // descending-similarity order, so when several faces qualify the first one in the
             // collection list wins.
-            var matchingFace = Faces.IntersectBy(faceResponse.FaceMatches.OrderByDescending(fm => fm.Similarity).Where(fm => fm.Similarity > similarityThreshold).Select(x => x.Face.FaceId), y => y.FaceId).ToList().FirstOrDefault(f => f.UserId != null && f.UserId != string.Empty);
+            var matchingFace = Faces?.IntersectBy(faceResponse.FaceMatches.OrderByDescending(fm => fm.Similarity).Where(fm => fm.Similarity > similarityThreshold).Select(x => x.Face.FaceId), y => y.FaceId).ToList().FirstOrDefault(f => f.UserId != null && f.UserId != string.Empty);
 
             if (matchingFace is not null)
             {

@@ -35,7 +35,16 @@ public class JobTests
     [Fact]
     public void NewerVersionOffersTheStorePage()
     {
-        var device = kiosk.Fresh(keepVersionAlert: true);
+        CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+        Host.Device device;
+        try
+        {
+            device = kiosk.Fresh(keepVersionAlert: true);
+        }
+        finally
+        {
+            CultureInfo.DefaultThreadCurrentCulture = null;
+        }
 
         Assert.Contains("1.1 of the app is available", device.Alert);
         device.Answer("Update now!");
@@ -49,8 +58,12 @@ public class JobTests
     public async Task ClockInOutByFacePunchesInThenOut()
     {
         var device = kiosk.Fresh();
+        device.Tap("Clock In/Out");
+        Camera.MAUI.CameraView.PictureFile = "no such picture.jpg";
+        device.Tap("Clock In/Out");
 
-        Kiosk.Face(device, "Clock In/Out", "worker.jpg");
+        device.Camera("worker.jpg");
+        device.Tap("Clock In/Out");
         Assert.True(device.WaitFor("Done"), device.Screen());
         Assert.Contains("worker", device.Screen());
         Assert.Contains("In", device.Screen());
@@ -150,6 +163,7 @@ public class JobTests
         device.PickDate(new DateTime(2026, 10, 7));
 
         Assert.True(device.WaitFor("330"), device.Screen());
+        Assert.Contains($"{new DateTime(2026, 10, 4).ToShortDateString()} - {new DateTime(2026, 10, 11).ToShortDateString()}", device.Screen());
         Assert.Contains("Total Time", device.Screen());
     }
 
@@ -247,6 +261,7 @@ public class JobTests
         Assert.Equal(3, photos.Count);
         Assert.DoesNotContain(photos, photo => photo.filename == "worker-1.jpeg");
         Assert.Equal(photos.Select(p => p.filename).Order(), faces.Select(f => f.ExternalImageId).Order());
+        Assert.Equal(new[] { "admin", "worker" }, (await new AWSHelper().ListUsersInCollection()).Select(user => user.UserId).Order());
     }
 
     [Fact]
