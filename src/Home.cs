@@ -243,7 +243,7 @@ namespace ZenvoLix
 
         void StartTapTimer()
         {
-            Task t = Task.Factory.StartNew(async delegate
+            Task.Factory.StartNew(async delegate
             {
                 System.Threading.Thread.Sleep(5000);
                 ResetTaps();

@@ -31,7 +31,7 @@ namespace ZenvoLix.Converters
             {
                 // Example: a block from the 3rd at 12:00 to the 5th at 12:00 marks the 3rd and
                 // 4th, but not the 5th. A null BlockedDates throws.
-                if (BlockedDates.Exists((block) => ((((DateTime)date.Date).AddHours(12) >= block.StartTime && ((DateTime)date.Date).AddHours(12) < block.EndTime))))
+                if (BlockedDates.Exists((block) => ((date.Date.AddHours(12) >= block.StartTime && date.Date.AddHours(12) < block.EndTime))))
                     brush = Brush.IndianRed;
             }
             return brush;

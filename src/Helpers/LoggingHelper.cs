@@ -21,7 +21,6 @@ namespace ZenvoLix.Helpers
                 Description = description,
                 Note = note
             };
-            var jsonData = System.Text.Json.JsonSerializer.Serialize(tabletLoggingRequest);
             try
             {
                 var response = await ApiClient.Dispatch<StatusResponse>(tabletLoggingRequest);

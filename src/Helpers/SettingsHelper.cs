@@ -21,8 +21,6 @@ namespace ZenvoLix.Helpers
             {
                 Name = name
             };
-            var jsonData = JsonConvert.SerializeObject(getAppSetting);
-            
             try
             {
                 var response = await ApiClient.Dispatch<AppSetting>(getAppSetting);

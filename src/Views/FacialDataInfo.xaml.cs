@@ -77,11 +77,8 @@ public partial class FacialDataInfo : ContentPage
 
         var _employee = await accountHelper.AWSLogin(Employee.awsUserId);
 
-        var image = new Microsoft.Maui.Controls.Image();
         // First() throws when employeePhotos is empty, and a null list throws as well, so this
         // page expects at least one photo.
-        image.Source = Employee.employeePhotos.First().url;
-
         var request = new Amazon.Rekognition.Model.Image()
         {
             Bytes = new MemoryStream(await new HttpClient().GetByteArrayAsync(Employee.employeePhotos.First().url))

@@ -43,10 +43,10 @@ public abstract class ApiRequest<T> : IApiRequest<T>
 
             // The Authorization header is only added when a token exists, so calls made before
             // login go without it.
-            if (!String.IsNullOrEmpty(authToken.ToString()))
+            if (!String.IsNullOrEmpty(authToken))
             {
                 request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer",
-                    authToken.ToString());
+                    authToken);
             }
 
             using (var response = await client.SendAsync(request, token))
