@@ -75,7 +75,7 @@ namespace ZenvoLix.Helpers
         /// </summary>
         public async Task<Employee> UpdateEmployee(Employee employee)
         {
-            var UpdateEmployeeRequest = new UpdateEmployeeRequest()
+            var updateEmployeeRequest = new UpdateEmployeeRequest()
             {
                 userId = employee.userId,
                 username = employee.username,
@@ -92,13 +92,13 @@ namespace ZenvoLix.Helpers
             };
             try
             {
-                var createEmployeeResponse = await ApiClient.Dispatch<Employee>(UpdateEmployeeRequest);
+                var updateEmployeeResponse = await ApiClient.Dispatch<Employee>(updateEmployeeRequest);
 
                 // The saved user also needs to be added to the user pool
-                if (createEmployeeResponse != null && createEmployeeResponse.Content != null && createEmployeeResponse.Content.awsUserId != null)
-                    await AWSHelper.CreateUser(createEmployeeResponse.Content.awsUserId);
+                if (updateEmployeeResponse != null && updateEmployeeResponse.Content != null && updateEmployeeResponse.Content.awsUserId != null)
+                    await AWSHelper.CreateUser(updateEmployeeResponse.Content.awsUserId);
 
-                return createEmployeeResponse.Content;
+                return updateEmployeeResponse.Content;
             }
             catch (Exception e)
             {
