@@ -11,8 +11,6 @@ namespace ZenvoLix.Helpers
     public class TransactionHelper
     {
 
-        // 7.0 Record Punch Transaction Added
-
         // Record Time Transaction - When the transaction is successful, the details of it should be passed back to the calling. This will include the details of the transaction and who it is for. This will help the calling to know who has been clocked in/out and for what transaction type. In some cases this would help on the displayed information the user will be shown.
         public async Task<Transaction> AddTransaction(int? employeeId, TransactionTypes type, DateTime transactionTime, Location location = null, int? locationID = null)
         {
@@ -46,7 +44,6 @@ namespace ZenvoLix.Helpers
             return addTransactionResponse.Content;
         }
 
-        // 7.0 Employee Transaction By PayPeriod / Date Added
         public async Task<List<Transaction>> GetEmployeeTransactions(int? employeeId, DateTime startDate, DateTime endDate)
         {
             var getTransactionsRequest = new GetEmployeeTransactionRequest()
